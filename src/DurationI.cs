@@ -1,9 +1,4 @@
 using System;
-using Ixvera.IPC.ChannelIPC;
-using Ixvera.IPC.Base;
-using Ixvera.SCS.Enums;
-using Ixvera.SCS.Structs;
-using Ixvera.SCS;
 
 namespace Ixvera.IFace.DurationI
 {
