@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Ixvera.IFace.DurationI;
+using Ixvera.Proglibs.Ipc2;
 using Xunit;
 
 // The connector is one per process, so the tests run one at a time.
@@ -78,6 +79,31 @@ namespace DurationI.Tests
         {
             DurationConnector.Disconnect(Client);
             DurationConnector.UnregisterServer();
+        }
+    }
+
+    /// <summary>
+    /// Brokers that record the stubs and proxies they make for the Duration and its jobs.
+    /// </summary>
+    class RecordingBroker : InterfaceBroker, IInterfaceBrokers
+    {
+        public readonly List<object> Made = new List<object>();
+
+        public InterfaceBroker DurationI { get { return this; } }
+
+        public override IStub MakeDurationStub(object key, int id, ConnectionHandler ch, IInterfaceBrokers brokers, IDuration instance) { return Record(base.MakeDurationStub(key, id, ch, brokers, instance)); }
+
+        public override IStub MakeJobDurationStub(object key, int id, ConnectionHandler ch, IInterfaceBrokers brokers, IJobDuration instance) { return Record(base.MakeJobDurationStub(key, id, ch, brokers, instance)); }
+
+        public override IProxy MakeDurationProxy(int id, ConnectionHandler ch, IInterfaceBrokers brokers) { return Record(base.MakeDurationProxy(id, ch, brokers)); }
+
+        public override IProxy MakeJobDurationProxy(int id, ConnectionHandler ch, IInterfaceBrokers brokers) { return Record(base.MakeJobDurationProxy(id, ch, brokers)); }
+
+        T Record<T>(T made)
+        {
+            lock (Made)
+                Made.Add(made);
+            return made;
         }
     }
 }
