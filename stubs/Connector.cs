@@ -13,8 +13,8 @@ namespace Ixvera.Proglibs.Ipc2
         /// <summary>
         /// The environment variable that sets the TCP port of server and client, and its default.
         /// </summary>
-        public const string PortSetting = "IPC2_PORT";
-        public const int DefaultPort = 47017;
+        const string PortSetting = "IPC2_PORT";
+        const int DefaultPort = 47017;
 
         #region private members
 
@@ -64,7 +64,7 @@ namespace Ixvera.Proglibs.Ipc2
                         }) { IsBackground = true }.Start();
                     }
                 }
-                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+                catch (Exception e) when (e is SocketException || e is InvalidOperationException)
                 {
                     // The listener was stopped.
                 }
