@@ -62,8 +62,8 @@ namespace Ixvera.IFace.DurationI
         #region Object overrides
 
         /// <summary>
-        /// Null strings are skipped, not hashed, so a null name and an empty name both leave the
-        /// hash unchanged by that field. The hash also changes whenever a property changes, so an
+        /// Null strings are skipped, not hashed, while an empty string is hashed like any other
+        /// string. The hash also changes whenever a property changes, so an
         /// instance should not be mutated while it is a dictionary key.
         /// </summary>
         public override int GetHashCode()
