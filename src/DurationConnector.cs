@@ -89,7 +89,7 @@ namespace Ixvera.IFace.DurationI
 
             IntMarshaller.Encode(connectBuffer.Writer, 0, ch);
             ByteMarshaller.Encode(connectBuffer.Writer, 0, ch);
-            IntMarshaller.Encode(connectBuffer.Writer, 0, ch);
+            IntMarshaller.Encode(connectBuffer.Writer, (int)FunctionID.DURATION__CONNECT, ch);
 
             ByteStream serverResponse = ch.Send(connectBuffer, true);
         

@@ -122,7 +122,7 @@ namespace Ixvera.IFace.DurationI
 
                 IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
                 ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
-                IntMarshaller.Encode(buffer.Writer, 1/*FunctionID.DURATION__REMOVE_REF*/, mConnectionHandler);
+                IntMarshaller.Encode(buffer.Writer, (int)FunctionID.DURATION__REMOVE_REF, mConnectionHandler);
                 IntMarshaller.Encode(buffer.Writer, mReferenceCount, mConnectionHandler);
 
                 var result = mConnectionHandler.Send(buffer, true);
@@ -158,7 +158,7 @@ namespace Ixvera.IFace.DurationI
             ByteStream aBuffer = mConnectionHandler.Allocate(aSize);
             IntMarshaller.Encode(aBuffer.Writer, StubId, mConnectionHandler);
             ByteMarshaller.Encode(aBuffer.Writer, mModuleId, mConnectionHandler);
-            IntMarshaller.Encode(aBuffer.Writer, 2/*FunctionID.DURATION_REGISTER_CLIENT*/, mConnectionHandler);
+            IntMarshaller.Encode(aBuffer.Writer, (int)FunctionID.DURATION_REGISTER_CLIENT, mConnectionHandler);
 
             ByteStream ret = mConnectionHandler.Send(aBuffer, true);
 
@@ -185,7 +185,7 @@ namespace Ixvera.IFace.DurationI
             ByteStream aBuffer = mConnectionHandler.Allocate(aSize);
             IntMarshaller.Encode(aBuffer.Writer, StubId, mConnectionHandler);
             ByteMarshaller.Encode(aBuffer.Writer, mModuleId, mConnectionHandler);
-            IntMarshaller.Encode(aBuffer.Writer, 3/*FunctionID.DURATION_UNREGISTER_CLIENT*/, mConnectionHandler);
+            IntMarshaller.Encode(aBuffer.Writer, (int)FunctionID.DURATION_UNREGISTER_CLIENT, mConnectionHandler);
 
             ByteStream ret = mConnectionHandler.Send(aBuffer, true);
 

@@ -116,7 +116,7 @@ namespace Ixvera.IFace.DurationI
 
                 IntMarshaller.Encode(buffer.Writer, StubId, mConnectionHandler);
                 ByteMarshaller.Encode(buffer.Writer, mModuleId, mConnectionHandler);
-                IntMarshaller.Encode(buffer.Writer, 4/*FunctionID.DURATIONSESSION__REMOVE_REF*/, mConnectionHandler);
+                IntMarshaller.Encode(buffer.Writer, (int)FunctionID.DURATIONSESSION__REMOVE_REF, mConnectionHandler);
                 IntMarshaller.Encode(buffer.Writer, mReferenceCount, mConnectionHandler);
 
                 var result = mConnectionHandler.Send(buffer, true);
@@ -151,7 +151,7 @@ namespace Ixvera.IFace.DurationI
             ByteStream aBuffer = mConnectionHandler.Allocate(aSize);
             IntMarshaller.Encode(aBuffer.Writer, StubId, mConnectionHandler);
             ByteMarshaller.Encode(aBuffer.Writer, mModuleId, mConnectionHandler);
-            IntMarshaller.Encode(aBuffer.Writer, 5/*FunctionID.DURATIONSESSION_CREATE_JOB_DURATION*/, mConnectionHandler);
+            IntMarshaller.Encode(aBuffer.Writer, (int)FunctionID.DURATIONSESSION_CREATE_JOB_DURATION, mConnectionHandler);
             // Arguments follow the header in the same order the stub decodes them: copies, then
             // collate.
             IntMarshaller.Encode(aBuffer.Writer, copies, mConnectionHandler);
@@ -185,7 +185,7 @@ namespace Ixvera.IFace.DurationI
             ByteStream aBuffer = mConnectionHandler.Allocate(aSize);
             IntMarshaller.Encode(aBuffer.Writer, StubId, mConnectionHandler);
             ByteMarshaller.Encode(aBuffer.Writer, mModuleId, mConnectionHandler);
-            IntMarshaller.Encode(aBuffer.Writer, 6/*FunctionID.DURATIONSESSION_CLONE_JOB_DURATION*/, mConnectionHandler);
+            IntMarshaller.Encode(aBuffer.Writer, (int)FunctionID.DURATIONSESSION_CLONE_JOB_DURATION, mConnectionHandler);
             JobDurationMarshaller.Encode(aBuffer.Writer, other, mConnectionHandler, mBrokers);
 
             ByteStream ret = mConnectionHandler.Send(aBuffer, true);
