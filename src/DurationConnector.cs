@@ -48,7 +48,7 @@ namespace Ixvera.IFace.DurationI
             // The stub factory closes over this brokers instance, so stubs created for this server
             // always use it.
             sInstance.RegisterServerImpl(
-                "DURATIONI", allowRemote, typeof(IDuration), instance,
+                Defines.ModuleName, allowRemote, typeof(IDuration), instance,
                 (key, id, ch) => { return brokers.DurationI.MakeDurationStub(key, id, ch, brokers, instance); },
                 clientProtocols
             );
@@ -82,7 +82,7 @@ namespace Ixvera.IFace.DurationI
             var serverProtocols = new List<string>();
             serverProtocols.Add("durationi");
             // A null host is passed straight to ConnectImpl by the parameterless overloads.
-            ConnectionHandler ch = sInstance.ConnectImpl("DURATIONI", host, serverProtocols);
+            ConnectionHandler ch = sInstance.ConnectImpl(Defines.ModuleName, host, serverProtocols);
 
             //Immediately check the servers version
             ByteStream connectBuffer = ch.Allocate(4 + 1 + 4);
