@@ -59,7 +59,7 @@ namespace Ixvera.IFace.DurationI
             ByteStream returnStream = null;
             ByteMarshaller.Decode(data.Reader, ch);
             int calledMethodId = IntMarshaller.Decode(data.Reader, ch);
-            Ixvera.IFace.DurationI.FunctionID methodId = (Ixvera.IFace.DurationI.FunctionID)calledMethodId;
+            FunctionID methodId = (FunctionID)calledMethodId;
             switch (methodId)
             {
                 case FunctionID.JOBDURATION__REMOVE_REF:

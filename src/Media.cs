@@ -100,12 +100,10 @@ namespace Ixvera.IFace.DurationI
         #region Equality operators
 
         /// <summary>
-        /// Strings compare by value with ==, and null equals only null. The variable s is always
-        /// true and does not affect the result.
+        /// Strings compare by value with ==, and null equals only null.
         /// </summary>
         public static bool operator ==(Media lhs, Media rhs)
         {
-            bool s = true;
                 // If both are null, or both are same instance, return true.
                 if (System.Object.ReferenceEquals(lhs, rhs))
                     return true;
@@ -114,8 +112,7 @@ namespace Ixvera.IFace.DurationI
                 if (((object)lhs == null) || ((object)rhs == null))
                     return false;
 
-                return s
-                    && lhs.Name == rhs.Name
+                return lhs.Name == rhs.Name
                     && lhs.Type == rhs.Type
                     && lhs.IsTab == rhs.IsTab
                     && lhs.IsInsert == rhs.IsInsert
